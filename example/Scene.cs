@@ -55,8 +55,6 @@ public static class Scene
         panel.closeButton = Add<Text>().gameObject.AddComponent<Button>();
         panel.gameObject.SetActive(false);
         Add<MenuDialog>().gameObject.SetActive(false);
-        Add<SettingDialog>();
-        Add<GopYDialog>();
         Add<Waiting>().gameObject.SetActive(false);
         screen.gameObject.SendMessage("Awake");
         screen.gameObject.SendMessage("Start");

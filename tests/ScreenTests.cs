@@ -18,7 +18,7 @@ public class ScreenTests
     {
         server.Zones = ["TienLen", "Phom"];
         server.Accounts = [new Account("lan", "pw", "tk", "7", "lan@mail.vn", "0912", 100000)];
-        server.Awards = [new Award("PPC", "VT50", 50000, Scene.Picture), new Award("PPC", "VT100", 100000, Scene.Picture), new Award("OTHER", "LOA", 300000, Scene.Picture)];
+        server.Awards = [new Award("PPC", "VT50", 50000, Scene.Picture), new Award("PPC", "VT100", 100000, Scene.Picture), new Award("OTHER", "X", 1, "file:///x"), new Award("OTHER", "LOA", 300000, Scene.Picture)];
         server.Rooms = [new TableRoom("TienLen", 3, "k"), new TableRoom("Phom", 5, "k")];
         Scene.SignIn(server.Accounts[0]);
     }

@@ -114,6 +114,7 @@ namespace Syrevia.Game
                             invitationZone = string.Empty;
                             JoinOtherZone(Config.SFS_DEFAULT_ZONE);
                         }
+                        return;
                     }
                 }
 
@@ -294,17 +295,17 @@ namespace Syrevia.Game
                 else
                     gameObject.transform.SetParent(panelVatPhamContent);
                 gameObject.transform.localScale  = new Vector3(1, 1, 0);
+            }
 
-                if (index < countItem - 1)
-                    StartCoroutine(LoadAwardItem(index + 1, type));
-                else
-                {
-                    if (type == 1)
-                        isLoadedTheCao = true;
-                    if(type == 2)
-                        isLoadedVatPham = true;
-                    Waiting.Stop();
-                }
+            if (index < countItem - 1)
+                StartCoroutine(LoadAwardItem(index + 1, type));
+            else
+            {
+                if (type == 1)
+                    isLoadedTheCao = true;
+                if(type == 2)
+                    isLoadedVatPham = true;
+                Waiting.Stop();
             }
             yield return null;
         }
@@ -392,7 +393,7 @@ namespace Syrevia.Game
                 if (GameUserData.getLoginType() != "login")
                 {
                     //Login with socialID, logintype is socialType
-                    obj.PutUtfString("socialID", GameUserData.getLoginType());
+                    obj.PutUtfString("socialID", GameUserData.getSocialID());
                     obj.PutUtfString("displayName", GameUserData.getSocialName());
                 }
 

@@ -26,6 +26,7 @@ namespace Scripts.Model
         public static string getPassword() { return PlayerPrefs.GetString("password"); }
         public static string getLoginType() { return PlayerPrefs.GetString("loginType"); }
         public static string getSocialName() { return PlayerPrefs.GetString("socialName"); }
+        public static string getSocialID() { return PlayerPrefs.GetString("socialID"); }
         public static void setEnterGame(string name) { PlayerPrefs.SetString("enterGame", name); }
     }
 }
