@@ -280,8 +280,7 @@ namespace Syrevia.Game
             yield return imageURLWWW;
             if (imageURLWWW.texture != null)
             {
-                Sprite tempImg = new Sprite();
-                tempImg = Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), new Vector2(0, 0));
+                Sprite tempImg = Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), new Vector2(0, 0));
                 GameObject gameObject = Instantiate(awardEntity) as GameObject;
                 AwardEntity entity = gameObject.GetComponent<AwardEntity>();
                 entity.txtPrice.text = Commons.GetFriendlyNumber(item.price);
