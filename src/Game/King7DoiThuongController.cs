@@ -135,8 +135,8 @@ namespace Syrevia.Game
                     case "PLAYER_CHANGE_CASH":
                         if (sfs.MySelf != null)
                         {
-                            string wp = pms.GetUtfString("userMessageAffect");
-                            modalPanel.Show(wp);
+                            string msg = pms.GetUtfString("userMessageAffect");
+                            modalPanel.Show(msg);
                         }
                         break;
                 }
